@@ -10,6 +10,10 @@ public class Level
 	public const int LEVELS_PER_SECTOR = 30;
 	public const int NUM_SECTORS = 5;
 	public const int TOTAL_LEVELS = LEVELS_PER_SECTOR * NUM_SECTORS;
+	/// <summary>
+	/// Rows of unit bubbles packed so each touches two in the row above: the square root of 3, halved.
+	/// </summary>
+	public const float DISTANCE_BETWEEN_ROWS = 0.8660254f;
 
 	private const string CURRENT_LEVEL_KEY = "Current Level";
 	

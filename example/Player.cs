@@ -42,15 +42,18 @@ public class Player
                     break;
                 case "click":
                 case "rclick":
+                    // A frame more after the click, so that the screen shows what it did.
                     GUI.Click(rest, words[0] == "click" ? 0 : 1);
                     Wait(0);
                     if (!GUI.LastClickLanded)
                     {
                         Engine.Print("no control to click: " + rest);
                     }
+                    Wait(0);
                     break;
                 case "hover":
                     GUI.Hover(rest);
+                    Wait(0);
                     Wait(0);
                     break;
                 case "mouse":

@@ -36,6 +36,7 @@ public class Player
                     Input.SetKey(Key(words[1]), true);
                     Wait(0);
                     Input.SetKey(Key(words[1]), false);
+                    Wait(0);
                     break;
                 case "hold":
                     Hold(line.Substring(5, line.LastIndexOf(' ') - 5).Trim(), Number(words[words.Length - 1]));

@@ -149,6 +149,19 @@ public static class Scenes
         energyBar.EnergyUsedTexture = Tex("EnergyUsed");
         energyBar.EnergyFrameTexture = Tex("EnergyFrame");
 
+        // Made before the board, so that its Start runs first and the board can still swap the HUD
+        // for the trial end screen.
+        var launcher = Make("Launcher");
+        var launcherScript = launcher.AddComponent<Launcher>();
+        launcherScript.basicArrowTex = Tex("Arrow");
+        launcherScript.wildArrowTex = Tex("WildArrow");
+        launcherScript.bombArrowTex = Tex("BombArrow");
+        launcherScript.wildBombArrowTex = Tex("WildBombArrow");
+        launcherScript.rocketLaunchSound = new AudioClip { name = "RocketLaunch" };
+        launcher.AddComponent<AudioSource>();
+        Make("Arrow", launcher).AddComponent<Renderer>();
+        Make("TiltHinge", launcher);
+
         var board = Make("GameBoard");
         var floor = Make("Floor", board);
         floor.AddComponent<BoxCollider>();
@@ -169,17 +182,8 @@ public static class Scenes
         topWall.AddComponent<Rigidbody>().isKinematic = true;
         topWall.AddComponent<BoxCollider>().size = new Vector3(10.5f, 1, 0.5f);
 
-        var launcher = Make("Launcher", board);
+        launcher.transform.parent = board.transform;
         launcher.transform.localPosition = new Vector3(0, 0, 0.5f);
-        var launcherScript = launcher.AddComponent<Launcher>();
-        launcherScript.basicArrowTex = Tex("Arrow");
-        launcherScript.wildArrowTex = Tex("WildArrow");
-        launcherScript.bombArrowTex = Tex("BombArrow");
-        launcherScript.wildBombArrowTex = Tex("WildBombArrow");
-        launcherScript.rocketLaunchSound = new AudioClip { name = "RocketLaunch" };
-        launcher.AddComponent<AudioSource>();
-        Make("Arrow", launcher).AddComponent<Renderer>();
-        Make("TiltHinge", launcher);
 
         var shield = Make("Shield", board);
         shield.transform.localPosition = new Vector3(0, 0, 1.5f);

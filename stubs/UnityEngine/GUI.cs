@@ -112,10 +112,11 @@ namespace UnityEngine
         public string Text;
         public string Image;
         public string Tooltip;
+        public string Style;
 
         public override string ToString()
         {
-            return string.Format("{0} \"{1}\" [{2}] ({3})", Kind, Text.Replace("\n", "\\n"), Image, Tooltip.Replace("\n", "\\n"));
+            return string.Format("{0} \"{1}\" [{2}] ({3}){4}", Kind, Text.Replace("\n", "\\n"), Image, Tooltip.Replace("\n", "\\n"), Style == string.Empty ? string.Empty : " {" + Style + "}");
         }
     }
 
@@ -239,14 +240,14 @@ namespace UnityEngine
         }
 
         /// <summary>Records a control; true when the mouse clicks or holds it in this pass.</summary>
-        internal static bool Record(string kind, string text, Texture image, string controlTooltip, bool clickable)
+        internal static bool Record(string kind, string text, Texture image, string controlTooltip, bool clickable, GUIStyle style = null)
         {
             Vector2 offset = Offset;
             if (Math.Abs(offset.x) >= Screen.width || Math.Abs(offset.y) >= Screen.height)
             {
                 return false;
             }
-            var control = new GUIControl { Kind = kind, Text = text ?? string.Empty, Image = image != null ? image.name ?? string.Empty : string.Empty, Tooltip = controlTooltip ?? string.Empty };
+            var control = new GUIControl { Kind = kind, Text = text ?? string.Empty, Image = image != null ? image.name ?? string.Empty : string.Empty, Tooltip = controlTooltip ?? string.Empty, Style = style != null ? style.name : string.Empty };
             int number = _pass.Count;
             _pass.Add(control);
             if (_hoverTarget != null && !_hoverFound && Matches(_hoverTarget, control, number))
@@ -269,14 +270,14 @@ namespace UnityEngine
             return _holdTarget != null && Matches(_holdTarget, control, number);
         }
 
-        private static bool Record(string kind, GUIContent content, bool clickable)
+        private static bool Record(string kind, GUIContent content, bool clickable, GUIStyle style = null)
         {
-            return Record(kind, content.text, content.image, content.tooltip, clickable);
+            return Record(kind, content.text, content.image, content.tooltip, clickable, style);
         }
 
         public static bool Button(Rect position, string text) { return Record("Button", text, null, null, true); }
-        public static bool Button(Rect position, string text, GUIStyle style) { return Record("Button", text, null, null, true); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Record("Button", content, true); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Record("Button", text, null, null, true, style); }
+        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Record("Button", content, true, style); }
 
         public static void Label(Rect position, string text) { Record("Label", text, null, null, false); }
         public static void Label(Rect position, string text, GUIStyle style) { Record("Label", text, null, null, false); }
@@ -308,7 +309,7 @@ namespace UnityEngine
 
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Record("Button", text, null, null, true); }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Record("Button", text, null, null, true); }
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Record("Button", content.text, content.image, content.tooltip, true); }
+        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Record("Button", content.text, content.image, content.tooltip, true, style); }
 
         /// <summary>True on every pass while the mouse holds it down.</summary>
         public static bool RepeatButton(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Record("RepeatButton", content.text, content.image, content.tooltip, true); }

@@ -125,11 +125,47 @@ public class RuleTests
     }
 
     [Fact]
+    public void LauncherDropsColoursThatLeftTheBoard()
+    {
+        using (var game = new Game())
+        {
+            game.Play(1, 1);
+            var launched = Game.Bubbles().First(b => Vector3.Distance(b.transform.position, new Vector3(0, 0, 0.5f)) < 0.1f);
+            foreach (var bubble in Game.Bubbles().Where(b => b.ColorIndex == launched.ColorIndex && b.transform.position.z > 5))
+            {
+                bubble.Explode();
+            }
+            game.Run("wait 1");
+            Assert.True(launched.IsDieing());
+            var reloaded = Game.Bubbles().Where(b => Vector3.Distance(b.transform.position, new Vector3(0, 0, 0.5f)) < 0.1f).ToList();
+            Assert.Single(reloaded);
+            Assert.NotEqual(launched.ColorIndex, reloaded[0].ColorIndex);
+        }
+    }
+
+    [Fact]
+    public void WallsSpeedUp()
+    {
+        using (var game = new Game())
+        {
+            game.Play(1, 5);
+            var walls = GameObject.Find("Walls").transform;
+            float z = walls.position.z;
+            game.Run("wait 1");
+            float early = z - walls.position.z;
+            game.Run("wait 10");
+            z = walls.position.z;
+            game.Run("wait 1");
+            Assert.True(z - walls.position.z > 2 * early);
+        }
+    }
+
+    [Fact]
     public void StarsKeepTheBest()
     {
         foreach (int best in new[] { 0, 3 })
         {
-            using (var game = new Game(true, null, "Level 1=" + best, "MaxShield=3"))
+            using (var game = new Game(true, null, "Level 1=" + best, "MaxShield=3", "ShieldRegen=3"))
             {
                 game.Play(1, 0.1f);
                 var board = Game.Bubbles().Where(b => b.transform.position.z > 5).ToList();
@@ -148,6 +184,8 @@ public class RuleTests
                 Assert.Equal(2, game.Screen.Count(c => c.Image == "Star"));
                 Assert.True(game.Shows("Prevent shield damage for another star"));
                 Assert.Equal(Math.Max(best, 2), Level.Stars(1));
+                game.Run("wait 46");
+                Assert.Equal(7, shield.ShieldStrength);
             }
         }
     }

@@ -35,6 +35,8 @@ namespace UnityEngine
         internal readonly int _id = ++_count;
         internal Vector3 _force;
         internal Rigidbody _anchor;
+        internal Rigidbody _group;
+        internal Rigidbody _groupAnchor;
         internal Vector3 _offset;
         internal Vector3 _placed;
 
@@ -219,7 +221,7 @@ namespace UnityEngine
                         {
                             bodies.Add(body);
                         }
-                        else if (component is Joint joint && !joint._destroyed && joint.connectedBody != null && joint.connectedBody.gameObject._inScene)
+                        else if (component is Joint joint && !joint._destroyed && joint.connectedBody != null && joint.connectedBody.gameObject._inScene && joint.connectedBody.gameObject.activeInHierarchy)
                         {
                             joints.Add(joint);
                         }
@@ -228,46 +230,58 @@ namespace UnityEngine
             }
 
             // Bodies linked by joints form a group; a group that holds a kinematic body moves with it.
-            var root = new Dictionary<Rigidbody, Rigidbody>();
-            Func<Rigidbody, Rigidbody> find = null;
-            find = b => root.TryGetValue(b, out var r) && r != b ? (root[b] = find(r)) : b;
+            foreach (var body in bodies)
+            {
+                body._group = body;
+                body._groupAnchor = null;
+            }
             var linked = new HashSet<long>();
             foreach (var joint in joints)
             {
                 var own = joint.rigidbody;
                 if (own != null)
                 {
-                    root[find(own)] = find(joint.connectedBody);
+                    Find(own)._group = Find(joint.connectedBody);
                     linked.Add(Key(own._id, joint.connectedBody._id));
                 }
             }
-            var anchor = new Dictionary<Rigidbody, Rigidbody>();
             foreach (var body in bodies)
             {
-                if (body.isKinematic && !anchor.ContainsKey(find(body)))
+                if (body.isKinematic && Find(body)._groupAnchor == null)
                 {
-                    anchor[find(body)] = body;
+                    Find(body)._groupAnchor = body;
                 }
             }
             var held = new HashSet<Rigidbody>();
+            var anchorPositions = new Dictionary<Rigidbody, Vector3>();
             foreach (var body in bodies)
             {
                 if (body.isKinematic)
                 {
                     continue;
                 }
-                if (anchor.TryGetValue(find(body), out var kinematic))
+                var kinematic = Find(body)._groupAnchor;
+                if (kinematic != null)
                 {
                     // The offset from the kinematic body is kept, and taken anew when a script moved
                     // the body since the last step.
                     held.Add(body);
-                    if (body._anchor != kinematic || (body.position - body._placed).sqrMagnitude > 1e-8f)
+                    if (!anchorPositions.TryGetValue(kinematic, out var anchorPosition))
+                    {
+                        anchorPositions[kinematic] = anchorPosition = kinematic.position;
+                    }
+                    Vector3 position = body.position;
+                    if (body._anchor != kinematic || (position - body._placed).sqrMagnitude > 1e-8f)
                     {
                         body._anchor = kinematic;
-                        body._offset = body.position - kinematic.position;
+                        body._offset = position - anchorPosition;
                     }
-                    body.position = kinematic.position + body._offset;
-                    body._placed = body.position;
+                    if ((anchorPosition + body._offset - position).sqrMagnitude > 0)
+                    {
+                        body.position = anchorPosition + body._offset;
+                        position = body.position;
+                    }
+                    body._placed = position;
                     body.velocity = Vector3.zero;
                 }
                 else
@@ -314,7 +328,7 @@ namespace UnityEngine
                     Vector3 closest = b.IsSphere ? b.Centre + (a.Centre - b.Centre).normalized * b.Radius : b.ClosestPoint(a.Centre);
                     Vector3 offset = a.Centre - closest;
                     float gap = b.IsSphere ? Vector3.Distance(a.Centre, b.Centre) - a.Radius - b.Radius : offset.magnitude - a.Radius;
-                    Vector3 normal = offset.magnitude > 1e-5f ? offset.normalized : (b.IsSphere ? Vector3.up : Rotate(b, a.Centre));
+                    Vector3 normal = offset.magnitude > 1e-5f ? offset.normalized : (b.IsSphere ? Vector3.up : FaceNormal(b, a.Centre));
                     if (!b.IsSphere && offset.magnitude <= 1e-5f)
                     {
                         gap = -a.Radius - Depth(b, a.Centre);
@@ -343,7 +357,17 @@ namespace UnityEngine
             }
         }
 
-        private static Vector3 Rotate(Shape box, Vector3 point)
+        private static Rigidbody Find(Rigidbody body)
+        {
+            while (body._group != body)
+            {
+                body._group = body._group._group;
+                body = body._group;
+            }
+            return body;
+        }
+
+        private static Vector3 FaceNormal(Shape box, Vector3 point)
         {
             Vector3 local = Quaternion.Inverse(box.Rotation) * (point - box.Centre);
             Vector3 room = box.HalfSize - new Vector3(Math.Abs(local.x), Math.Abs(local.y), Math.Abs(local.z));

@@ -160,6 +160,24 @@ public class RuleTests
         }
     }
 
+    /// <summary>Level 1 with all but that many bubbles of the front row gone, pulled to the shield.</summary>
+    private static Shield HitShield(Game game, int left)
+    {
+        game.Play(1, 0.1f);
+        var board = Game.Bubbles().Where(b => b.transform.position.z > 5).ToList();
+        float front = board.Min(b => b.transform.position.z);
+        foreach (var bubble in board.Where(b => b.transform.position.z < front + 0.1f).Skip(left))
+        {
+            bubble.Explode();
+        }
+        var shield = Game.Find<Shield>("Shield");
+        for (int i = 0; i < 20 && !shield.TookDamage; i++)
+        {
+            game.Run("hold C 0.5");
+        }
+        return shield;
+    }
+
     [Fact]
     public void StarsKeepTheBest()
     {
@@ -167,18 +185,7 @@ public class RuleTests
         {
             using (var game = new Game(true, null, "Level 1=" + best, "MaxShield=3", "ShieldRegen=3"))
             {
-                game.Play(1, 0.1f);
-                var board = Game.Bubbles().Where(b => b.transform.position.z > 5).ToList();
-                float front = board.Min(b => b.transform.position.z);
-                foreach (var bubble in board.Where(b => b.transform.position.z < front + 0.1f).Skip(1))
-                {
-                    bubble.Explode();
-                }
-                var shield = Game.Find<Shield>("Shield");
-                for (int i = 0; i < 20 && !shield.TookDamage; i++)
-                {
-                    game.Run("hold C 0.5");
-                }
+                var shield = HitShield(game, 1);
                 Assert.Equal(6, shield.ShieldStrength);
                 game.Run("key Alpha0", "wait 3");
                 Assert.Equal(2, game.Screen.Count(c => c.Image == "Star"));
@@ -195,18 +202,7 @@ public class RuleTests
     {
         using (var game = new Game())
         {
-            game.Play(1, 0.1f);
-            var board = Game.Bubbles().Where(b => b.transform.position.z > 5).ToList();
-            float front = board.Min(b => b.transform.position.z);
-            foreach (var bubble in board.Where(b => b.transform.position.z < front + 0.1f).Skip(2))
-            {
-                bubble.Explode();
-            }
-            var shield = Game.Find<Shield>("Shield");
-            for (int i = 0; i < 20 && !shield.TookDamage; i++)
-            {
-                game.Run("hold C 0.5");
-            }
+            var shield = HitShield(game, 2);
             Assert.Equal(2, shield.ShieldStrength);
             Assert.Equal(GameBoard.GameState.Playing, Game.Find<GameBoard>("GameBoard").CurrentState);
             game.Run("hold C 2", "wait 1");

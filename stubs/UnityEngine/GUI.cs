@@ -165,7 +165,7 @@ namespace UnityEngine
             _clickButton = button;
         }
 
-        /// <summary>Holds the mouse down on that control from the next frame on; null lets go.</summary>
+        /// <summary>Holds the mouse down on that repeat button from the next frame on; null lets go.</summary>
         public static void Hold(string target)
         {
             _holdTarget = target;
@@ -267,7 +267,7 @@ namespace UnityEngine
                 _clickDone = true;
                 return true;
             }
-            return _holdTarget != null && Matches(_holdTarget, control, number);
+            return _holdTarget != null && kind == "RepeatButton" && Matches(_holdTarget, control, number);
         }
 
         private static bool Record(string kind, GUIContent content, bool clickable, GUIStyle style = null)

@@ -307,6 +307,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < shapes.Count && shapes[j].Min.z <= a.Max.z + TouchDistance; j++)
                 {
                     var b = shapes[j];
+                    // Bodies joined by a joint do not collide, as in Unity.
                     if ((a.Body == null && b.Body == null) || a.Collider.gameObject == b.Collider.gameObject
                         || b.Min.x > a.Max.x + TouchDistance || a.Min.x > b.Max.x + TouchDistance
                         || b.Min.y > a.Max.y + TouchDistance || a.Min.y > b.Max.y + TouchDistance

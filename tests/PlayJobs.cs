@@ -17,17 +17,22 @@ public class PlayJobs
             Assert.Equal(20 * 10 + 2, bubbles.Count);
             Assert.Equal(new[] { 0, 1, 2 }, bubbles.Select(b => b.ColorIndex).Distinct().OrderBy(i => i));
             Assert.True(UnityEngine.Screen.lockCursor);
-            // Straight shots land on the board and link to what they touch, until a set explodes.
+            // A straight shot lands on the board and links to what it touches.
             float walls = WallsZ;
             game.Run("key Space", "wait 1");
             Assert.True(game.Shows("1/30"));
             Assert.True(WallsZ < walls);
             Assert.Contains(Game.Bubbles(), b => b.transform.position.z < WallsZ - 17.5f && b.GetComponents<Joint>().Length > 0);
-            for (int shot = 0; shot < 12 && Game.Find<EnergyBar>("EnergyBar").Energy == 0; shot++)
-            {
-                game.Run("key Mouse0", "wait 1.5");
-            }
+            // Aimed at a front bubble of its own colour that has a neighbour of that colour, the shot
+            // makes a set that explodes.
             game.Run("wait 1");
+            var current = Game.Bubbles().First(b => Vector3.Distance(b.transform.position, new Vector3(0, 0, 0.5f)) < 0.1f);
+            var board = Game.Bubbles().Where(b => b.transform.position.z > 10 && b.GetComponents<Joint>().Length > 1).ToList();
+            float front = board.Min(b => b.transform.position.z);
+            var target = board.First(b => b.transform.position.z < front + 0.1f && b.ColorIndex == current.ColorIndex
+                && board.Any(n => n != b && n.ColorIndex == b.ColorIndex && Vector3.Distance(n.transform.position, b.transform.position) < 1.1f));
+            double angle = System.Math.Atan2(target.transform.position.x, target.transform.position.z - 0.5f) * Mathf.Rad2Deg;
+            game.Run("mouse " + (angle / 0.4).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0", "key Mouse0", "wait 2");
             int exploded = Game.Bubbles().Count(b => b.IsDieing());
             Assert.True(exploded >= 3);
             Assert.Equal(15 * exploded, Game.Find<EnergyBar>("EnergyBar").Energy);

@@ -303,29 +303,22 @@ namespace UnityEngine
             var events = new List<Shape[]>();
             for (int i = 0; i < shapes.Count; i++)
             {
-                var a = shapes[i];
-                for (int j = i + 1; j < shapes.Count && shapes[j].Min.z <= a.Max.z + TouchDistance; j++)
+                var first = shapes[i];
+                for (int j = i + 1; j < shapes.Count && shapes[j].Min.z <= first.Max.z + TouchDistance; j++)
                 {
-                    var b = shapes[j];
+                    var second = shapes[j];
                     // Bodies joined by a joint do not collide, as in Unity.
-                    if ((a.Body == null && b.Body == null) || a.Collider.gameObject == b.Collider.gameObject
-                        || b.Min.x > a.Max.x + TouchDistance || a.Min.x > b.Max.x + TouchDistance
-                        || b.Min.y > a.Max.y + TouchDistance || a.Min.y > b.Max.y + TouchDistance
-                        || (a.Body != null && b.Body != null && linked.Contains(Key(a.Body._id, b.Body._id))))
+                    if ((first.Body == null && second.Body == null) || first.Collider.gameObject == second.Collider.gameObject
+                        || (!first.IsSphere && !second.IsSphere)
+                        || second.Min.x > first.Max.x + TouchDistance || first.Min.x > second.Max.x + TouchDistance
+                        || second.Min.y > first.Max.y + TouchDistance || first.Min.y > second.Max.y + TouchDistance
+                        || (first.Body != null && second.Body != null && linked.Contains(Key(first.Body._id, second.Body._id))))
                     {
                         continue;
-                    }
-                    if (!a.IsSphere && !b.IsSphere)
-                    {
-                        continue;
-                    }
-                    if (!a.IsSphere)
-                    {
-                        var swap = a;
-                        a = b;
-                        b = swap;
                     }
                     // a is a sphere; the normal points from b to a.
+                    var a = first.IsSphere ? first : second;
+                    var b = first.IsSphere ? second : first;
                     Vector3 closest = b.IsSphere ? b.Centre + (a.Centre - b.Centre).normalized * b.Radius : b.ClosestPoint(a.Centre);
                     Vector3 offset = a.Centre - closest;
                     float gap = b.IsSphere ? Vector3.Distance(a.Centre, b.Centre) - a.Radius - b.Radius : offset.magnitude - a.Radius;

@@ -326,7 +326,8 @@ public static class Scenes
         foreach (var row in table)
         {
             string key = (string)row[0];
-            var upgrade = Make(key, menu.gameObject).AddComponent<Upgrade>();
+            // Named apart from the scene's "EnergyBar", which the scripts find by name.
+            var upgrade = Make(key + " Upgrade", menu.gameObject).AddComponent<Upgrade>();
             upgrade.title = key;
             upgrade.key = key;
             upgrade.descrition = key + "_Description";

@@ -197,7 +197,9 @@ public static class Scenes
         var gameBoard = board.AddComponent<GameBoard>();
         gameBoard.bubblesParent = Make("Bubbles", board);
         gameBoard.bubbleTextures = new Texture2D[7];
-        string[] colours = { "Red", "Yellow", "Green", "Cyan", "Blue", "Magenta", "Orange" };
+        // In the order of the level end's colour icons, so its new-sector panel names the colours played.
+        string[] colours = { "Red", "Green", "Blue", "Yellow", "Cyan", "Magenta", "Orange" };
+        gameBoard.bubbleColors = new[] { Color.red, Color.green, Color.blue, Color.yellow, Color.cyan, Color.magenta, new Color(1, 0.5f, 0) };
         for (int i = 0; i < 7; i++)
         {
             gameBoard.bubbleTextures[i] = Tex("Bubble" + colours[i]);

@@ -142,6 +142,7 @@ public class MainMenu : MenuBase
                 // Re-unlock level 1 and recompute the play target; without this, Play would still
                 // point at the old highest level.
                 InitPlayerPrefs();
+                _numUpgradesAvailable = _upgradesMenu.NumAvailable();
                 _showResetDialog = false;
             }
             GUILayout.FlexibleSpace();

@@ -122,10 +122,13 @@ public class MenuJobs
         {
             game.Menu().Run("click Daten löschen");
             Assert.True(game.Shows("Alle Spielerdaten löschen?"));
-            game.Run("click Nein", "click Daten löschen", "click Ja");
+            game.Run("click Nein");
+            Assert.True(game.Shows("Verbesserungen <color"));
+            game.Run("click Daten löschen", "click Ja");
             Assert.Equal(new[] { "Mute", "Level 1" }, new[] { "Mute", "Level 1", "Level 2", "EnergyBar", "Language" }.Where(PlayerPrefs.HasKey));
             Assert.Equal(new[] { 2, 0 }, new[] { PlayerPrefs.GetInt("Mute"), Level.Stars(1) });
             Assert.True(game.Shows("Level 1 spielen"));
+            Assert.Contains(game.Screen, c => c.Text == "Verbesserungen");
         }
     }
 

@@ -74,9 +74,12 @@ public class PlayJobs
         {
             game.Play(30).Run("key Alpha0", "wait 3");
             Assert.True(game.Shows("New Sector Reached") && game.Shows("Click to Unlock"));
-            Assert.Equal("BubbleIconYellow", game.Screen.Last(c => c.Image.StartsWith("BubbleIcon")).Image);
+            var icons = game.Screen.Where(c => c.Image.StartsWith("BubbleIcon")).Select(c => c.Image.Substring(10)).OrderBy(c => c);
             game.Run("click Andomeda");
             Assert.True(game.Shows("New Sector Unlocked"));
+            game.Run("key Space", "wait 3");
+            Assert.Equal(31, Level.Current.Index);
+            Assert.Equal(icons, Game.Bubbles().Select(b => b.renderer.material.mainTexture.name.Substring(6)).Distinct().OrderBy(c => c));
         }
     }
 

@@ -68,9 +68,13 @@ public class Player
                     }
                     break;
                 case "scene":
+                    Engine.Print(string.Format("skybox {0}, cursor {1}, {2}", RenderSettings.skybox != null ? RenderSettings.skybox.name : "none",
+                        Screen.showCursor ? "shown" : "hidden", Screen.lockCursor ? "locked" : "free"));
                     foreach (var go in Engine.ActiveObjects())
                     {
-                        Engine.Print(string.Format("{0} [{1}] {2}", go.name, go.tag, go.transform.position));
+                        var material = go.renderer != null ? go.renderer.sharedMaterial : null;
+                        string texture = material != null && material.mainTexture != null ? " " + material.mainTexture.name : string.Empty;
+                        Engine.Print(string.Format("{0} [{1}] {2} {3}{4}", go.name, go.tag, go.transform.position, go.transform.rotation.eulerAngles, texture));
                     }
                     break;
                 default:

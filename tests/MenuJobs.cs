@@ -112,6 +112,9 @@ public class MenuJobs
             Assert.True(game.Shows("Programming & Design"));
             game.Run("click Give Feedback");
             Assert.Equal("open http://feedback.example/", game.Printed.Last());
+            // The control named "Back" in full wins over "Give Feedback", which only holds it.
+            game.Run("click Back", "wait 1");
+            Assert.True(game.Shows("Play Level 1"));
         }
     }
 

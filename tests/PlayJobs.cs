@@ -235,6 +235,9 @@ public class PlayJobs
             Assert.True(camera.rotation != turned);
             game.Play(31, 9);
             Assert.Equal("Skybox2", RenderSettings.skybox.name);
+            game.Run("scene");
+            Assert.Contains(game.Printed, l => l.StartsWith("skybox Skybox2, cursor"));
+            Assert.Contains(game.Printed, l => l.StartsWith("Bubble [Bubble] (") && l.EndsWith(") BubbleYellow"));
             camera = GameObject.Find("Main Camera").transform;
             Assert.Equal(15, camera.position.y, 3);
             game.Play(1, 13);

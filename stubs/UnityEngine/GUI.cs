@@ -113,6 +113,7 @@ namespace UnityEngine
         public string Image;
         public string Tooltip;
         public string Style;
+        internal bool Clickable;
 
         public override string ToString()
         {
@@ -129,6 +130,7 @@ namespace UnityEngine
         private static string _clickTarget;
         private static int _clickButton;
         private static bool _clickDone;
+        private static bool _clickWhole;
         private static string _holdTarget;
         private static string _hoverTarget;
         private static bool _hoverFound;
@@ -157,7 +159,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Aims a click of the next frame at the first clickable control whose text, tooltip or image
-        /// name holds the target, or at the control of that number in the last frame's record.
+        /// name holds the target, or at the control of that number in the last frame's record. When the
+        /// last frame drew a clickable control whose whole text, tooltip or image name is the target,
+        /// only such a control is clicked.
         /// </summary>
         public static void Click(string target, int button)
         {
@@ -182,6 +186,7 @@ namespace UnityEngine
             _pass = new List<GUIControl>();
             _clickDone = false;
             _hoverFound = false;
+            _clickWhole = _clickTarget != null && LastFrame.Exists(c => c.Clickable && Matches(_clickTarget, c, -1, true));
             Event.current.button = _clickTarget != null ? _clickButton : 0;
         }
 
@@ -228,11 +233,17 @@ namespace UnityEngine
             _offsets.RemoveAt(_offsets.Count - 1);
         }
 
-        private static bool Matches(string target, GUIControl control, int number)
+        private static bool Matches(string target, GUIControl control, int number, bool whole = false)
         {
             if (int.TryParse(target, NumberStyles.None, CultureInfo.InvariantCulture, out int wanted))
             {
                 return wanted == number;
+            }
+            if (whole)
+            {
+                return string.Equals(control.Text, target, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(control.Tooltip, target, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(control.Image, target, StringComparison.OrdinalIgnoreCase);
             }
             return control.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0
                 || control.Tooltip.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0
@@ -247,7 +258,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            var control = new GUIControl { Kind = kind, Text = text ?? string.Empty, Image = image != null ? image.name ?? string.Empty : string.Empty, Tooltip = controlTooltip ?? string.Empty, Style = style != null ? style.name : string.Empty };
+            var control = new GUIControl { Kind = kind, Text = text ?? string.Empty, Image = image != null ? image.name ?? string.Empty : string.Empty, Tooltip = controlTooltip ?? string.Empty, Style = style != null ? style.name : string.Empty, Clickable = clickable };
             int number = _pass.Count;
             _pass.Add(control);
             if (_hoverTarget != null && !_hoverFound && Matches(_hoverTarget, control, number))
@@ -262,7 +273,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (_clickTarget != null && !_clickDone && Matches(_clickTarget, control, number))
+            if (_clickTarget != null && !_clickDone && Matches(_clickTarget, control, number, _clickWhole))
             {
                 _clickDone = true;
                 return true;

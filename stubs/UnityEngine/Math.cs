@@ -127,7 +127,8 @@ namespace UnityEngine
         private static float Wrap(float angle)
         {
             angle %= 360;
-            return angle < 0 ? angle + 360 : angle;
+            // Abs turns -0 into 0.
+            return angle < 0 ? angle + 360 : Math.Abs(angle);
         }
 
         public static float Dot(Quaternion a, Quaternion b)

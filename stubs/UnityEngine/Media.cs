@@ -75,6 +75,9 @@ namespace UnityEngine
             }
             set { _material = value; }
         }
+
+        /// <summary>The material as it is, shared or not, without copying it.</summary>
+        public Material sharedMaterial { get { return _material; } }
     }
 
     public class Light : Behaviour

@@ -263,7 +263,8 @@ public static class Scenes
         bubble.bombMaterial = new Material { name = "Bomb" };
         bubble.wildBombMaterial = new Material { name = "WildBomb" };
         bubble.stablePhysicMaterial = new PhysicMaterial { name = "Stable" };
-        bubble.launchingPhysicMaterial = new PhysicMaterial { name = "Launching" };
+        // A launched bubble leaves a wall at the speed it came in; it joins the board on its first touch.
+        bubble.launchingPhysicMaterial = new PhysicMaterial { name = "Launching", bounciness = 1, bounceCombine = PhysicMaterialCombine.Maximum };
         bubble.hitSound = new AudioClip { name = "Hit" };
         bubble.explodeSound = new AudioClip { name = "Explode" };
         bubble.bombExplodeSound = new AudioClip { name = "BombExplode" };

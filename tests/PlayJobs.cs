@@ -43,6 +43,18 @@ public class PlayJobs
             Assert.Equal(280, launcher.rotation.eulerAngles.y, 1);
             game.Run("mouse 30 0");
             Assert.Equal(292, launcher.rotation.eulerAngles.y, 1);
+            // Aimed at the left wall, the shot bounces back toward the middle and joins the board.
+            var shot = Game.Bubbles().First(b => Vector3.Distance(b.transform.position, new Vector3(0, 0, 0.5f)) < 0.1f);
+            var xs = new System.Collections.Generic.List<float>();
+            game.Run("key Space");
+            for (int i = 0; i < 40 && shot.GetComponents<Joint>().Length == 0; i++)
+            {
+                game.Run("wait 0.05");
+                xs.Add(shot.transform.position.x);
+            }
+            int atWall = xs.IndexOf(xs.Min());
+            Assert.True(xs[atWall] < -4.5f && xs.Skip(atWall).Max() > xs[atWall] + 2);
+            Assert.NotEmpty(shot.GetComponents<Joint>());
         }
     }
 

@@ -1,6 +1,7 @@
 // Plain stand-in for Unity's engine: a simple physics world, not a physics engine. Bodies linked by
 // joints to a kinematic body move with it; other bodies fall, take forces and keep their velocity;
-// spheres and boxes are pushed apart and report when they start touching.
+// spheres and boxes are pushed apart, bounce as their materials say, and report when they start
+// touching.
 using System;
 using System.Collections.Generic;
 
@@ -19,8 +20,26 @@ namespace UnityEngine
         FreezeRotation = 112,
     }
 
+    /// <summary>How two materials' bounciness combine: Maximum wins over Average.</summary>
+    public enum PhysicMaterialCombine
+    {
+        Average = 0,
+        Maximum = 3,
+    }
+
     public class PhysicMaterial : Object
     {
+        public float bounciness;
+        public PhysicMaterialCombine bounceCombine;
+
+        /// <summary>The bounciness of a contact; a collider without a material counts as 0, Average.</summary>
+        internal static float Bounce(PhysicMaterial a, PhysicMaterial b)
+        {
+            float first = a != null ? a.bounciness : 0;
+            float second = b != null ? b.bounciness : 0;
+            bool maximum = (a != null && a.bounceCombine == PhysicMaterialCombine.Maximum) || (b != null && b.bounceCombine == PhysicMaterialCombine.Maximum);
+            return maximum ? Math.Max(first, second) : (first + second) / 2;
+        }
     }
 
     public class Rigidbody : Component
@@ -377,31 +396,35 @@ namespace UnityEngine
             return Math.Min(room.x, Math.Min(room.y, room.z));
         }
 
-        /// <summary>Free bodies leave the overlap and lose the speed that drove them in.</summary>
+        /// <summary>
+        /// Free bodies leave the overlap; the speed that drove them in turns back out, scaled by the
+        /// contact's bounciness (none at 0, all at 1).
+        /// </summary>
         private static void Separate(Shape a, Shape b, Vector3 normal, float depth)
         {
+            float bounce = PhysicMaterial.Bounce(a.Collider.material, b.Collider.material);
             if (a.Free && b.Free)
             {
-                Push(a.Body, normal, depth / 2);
-                Push(b.Body, -normal, depth / 2);
+                Push(a.Body, normal, depth / 2, bounce);
+                Push(b.Body, -normal, depth / 2, bounce);
             }
             else if (a.Free)
             {
-                Push(a.Body, normal, depth);
+                Push(a.Body, normal, depth, bounce);
             }
             else if (b.Free)
             {
-                Push(b.Body, -normal, depth);
+                Push(b.Body, -normal, depth, bounce);
             }
         }
 
-        private static void Push(Rigidbody body, Vector3 normal, float depth)
+        private static void Push(Rigidbody body, Vector3 normal, float depth, float bounce)
         {
             body.position += normal * depth;
             float into = Vector3.Dot(body.velocity, normal);
             if (into < 0)
             {
-                body.velocity -= normal * into;
+                body.velocity -= normal * into * (1 + bounce);
             }
         }
 

@@ -119,6 +119,9 @@ public class Bubble : MonoBehaviour
                     _currentPowers &= ~PowerFlags.Rocket;
                 }
 
+                // Kept in step as the Powers setter keeps them.
+                rigidbody.constraints = value ? RigidbodyConstraints.None : RigidbodyConstraints.FreezeRotation;
+                EffectedByPower = (_currentPowers != PowerFlags.None);
                 ResetTexture();
             }
         }
@@ -295,7 +298,7 @@ public class Bubble : MonoBehaviour
             light.intensity = 4.0f * (1 - eT) * _intensityMod;
 
             transform.localScale = Vector3.one * (1.0001f - eT);
-            rigidbody.mass = eT + 0.001f;
+            rigidbody.mass = 1.001f - eT;
 
             if (eT == 1)
             {

@@ -447,6 +447,7 @@ public class GameBoard : MonoBehaviour
         {
             Level.SetStars(Level.Current, stars);
         }
+        _levelEndMenu.NextLevelNewlyUnlocked = !Level.Unlocked(Level.Next);
         Level.Unlock(Level.Next);
         _levelEndMenu.StarsEarned = stars;
         EndLevel();

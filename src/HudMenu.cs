@@ -193,6 +193,8 @@ public class HudMenu : MenuBase
 				GUILayout.EndHorizontal();
 			GUILayout.EndVertical();
 			GUILayout.EndArea();
+		} else {
+			_pullBubblesOnThisFrame = false;
 		}
 
 		// Shows shots so far against the level's bubble limit, e.g. "12/30".

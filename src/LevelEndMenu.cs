@@ -32,6 +32,7 @@ public class LevelEndMenu : MenuBase
 	public bool ShieldTookDamage { get; set; }
 	public int StarsEarned { get; set; }
 	public bool FirstEnable { get; set; }
+	public bool NextLevelNewlyUnlocked { get; set; }
 
 	protected override void Awake ()
 	{
@@ -53,9 +54,9 @@ public class LevelEndMenu : MenuBase
 	{
 		base.OnEnabled();
 
-		// The sector panel appears only after a win that leads into a higher sector whose next
-		// level has no stars yet, so replays never show it again.
-		_showUnlockSector = StarsEarned > 0 && Level.Current.NumSector() < Level.Next.NumSector() && Level.Next.Stars() == 0;
+		// The sector panel appears only on the first enable after a win that newly unlocks a level
+		// in a higher sector, so replays and returns from a submenu never show it again.
+		_showUnlockSector = FirstEnable && NextLevelNewlyUnlocked && StarsEarned > 0 && Level.Current.NumSector() < Level.Next.NumSector() && Level.Next.Stars() == 0;
 		_sectorLocked = true;
 		if (_showUnlockSector) {
 			_sectorName = Level.Next.SectorName();

@@ -177,7 +177,7 @@ public abstract class MenuBase : MonoBehaviour
             _done = false;
             _entering = true;
             _moveStartTime = Time.realtimeSinceStartup;
-            _moveStartPos = transform.position;
+            _moveStartPos = transform.localPosition;
         }
 
         if (backMenuObject)
@@ -215,7 +215,7 @@ public abstract class MenuBase : MonoBehaviour
             _done = false;
             _entering = false;
             _moveStartTime = Time.realtimeSinceStartup;
-            _moveStartPos = transform.position;
+            _moveStartPos = transform.localPosition;
         }
     }
 

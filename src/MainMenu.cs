@@ -333,7 +333,7 @@ public class MainMenu : MenuBase
             Level.Unlock(1);
         }
 
-        for (int i = 1; i <= 150; ++i)
+        for (int i = 1; i <= Level.TOTAL_LEVELS; ++i)
         {
             if (Level.Unlocked(i))
             {

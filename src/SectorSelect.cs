@@ -40,9 +40,9 @@ public class SectorSelect : MenuBase
             StarsObtained += _sectors[i].StarsObtained;
         }
 
-        // Assumes 5 sectors of 30 levels each with 3 stars per level: 150 levels and 450 stars.
-        // The per-sector labels below use 30 and 90 to match.
-        TotalLevels = 30 * 5;
+        // Three stars per level: 150 levels and 450 stars. The per-sector labels below use a
+        // sector's 30 levels and 90 stars to match.
+        TotalLevels = Level.TOTAL_LEVELS;
         TotalStars = TotalLevels * 3;
     }
 
@@ -108,9 +108,9 @@ public class SectorSelect : MenuBase
             else
             {
                 GUI.Label(
-                    new Rect(0, 95, 111, 32), string.Format("{0}/{1}", _sectors[i].LevelsCleared, 30), statsStyle);
+                    new Rect(0, 95, 111, 32), string.Format("{0}/{1}", _sectors[i].LevelsCleared, Level.LEVELS_PER_SECTOR), statsStyle);
                 GUI.Label(
-                    new Rect(0, 132, 111, 32), string.Format("{0}/{1}", _sectors[i].StarsObtained, 90), statsStyle);
+                    new Rect(0, 132, 111, 32), string.Format("{0}/{1}", _sectors[i].StarsObtained, Level.LEVELS_PER_SECTOR * 3), statsStyle);
                 GUI.DrawTexture(new Rect(121, 95, iconSize, iconSize), completeIcon);
                 GUI.DrawTexture(new Rect(121, 132, iconSize, iconSize), starIcon);
             }

@@ -33,7 +33,7 @@ public class StageSelect : MenuBase
 
         // Each stage covers 30 consecutive level numbers starting at startingIndex, matching the 5
         // x 6 grid drawn below.
-        for (int i = startingIndex; i < startingIndex + 30; i++)
+        for (int i = startingIndex; i < startingIndex + Level.LEVELS_PER_SECTOR; i++)
         {
             int numStars = Level.Stars(i);
             if (numStars > 0) LevelsCleared++;
@@ -42,7 +42,7 @@ public class StageSelect : MenuBase
 
         // Complete only when every one of the 30 levels has the maximum 3 stars, so 90 stars in
         // total.
-        Complete = StarsObtained == 30 * 3;
+        Complete = StarsObtained == Level.LEVELS_PER_SECTOR * 3;
     }
 
     protected override void OnChildGUI()
@@ -56,7 +56,7 @@ public class StageSelect : MenuBase
         
         int starting = startingIndex;
 
-        int level = 30;
+        int numLevels = Level.LEVELS_PER_SECTOR;
 
         int numRows = 5;
         int numCols = 6;
@@ -146,8 +146,8 @@ public class StageSelect : MenuBase
         float posX = Screen.width / 2 + 40;
 
         // The level total is the 30 set above, and the star total is 30 * 3 = 90.
-        GUI.Label(new Rect(posX - 205, levelsTop, 200, texSize), string.Format("{0}/{1}", LevelsCleared, level), s);
-        GUI.Label(new Rect(posX - 205, statsTop, 200, texSize), string.Format("{0}/{1}", StarsObtained, level * 3), s);
+        GUI.Label(new Rect(posX - 205, levelsTop, 200, texSize), string.Format("{0}/{1}", LevelsCleared, numLevels), s);
+        GUI.Label(new Rect(posX - 205, statsTop, 200, texSize), string.Format("{0}/{1}", StarsObtained, numLevels * 3), s);
         GUI.DrawTexture(new Rect(posX + 5, levelsTop, texSize, texSize), completeIcon);
         GUI.DrawTexture(new Rect(posX + 5, statsTop, texSize, texSize), starIcon);
     }

@@ -177,7 +177,7 @@ public class UpgradesMenu : MenuBase
 
         // Find amount accumulated
         int accumulated = 0;
-        for (int i = 1; i <= 150; i++)
+        for (int i = 1; i <= Level.TOTAL_LEVELS; i++)
         {
             accumulated += Level.Stars(i);
         }

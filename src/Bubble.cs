@@ -289,10 +289,10 @@ public class Bubble : MonoBehaviour
         {
             light.enabled = true;
 
-            float deathTime = 0.2f;
+            float explodeDuration = 0.2f;
             // The explosion shrinks the bubble over 0.2 s. Scale stops at 0.0001 and mass at 0.001
             // rather than zero, which keeps the physics values valid.
-            float eT = Mathf.Min((Time.time - _deathTime) / deathTime, 1);
+            float eT = Mathf.Min((Time.time - _deathTime) / explodeDuration, 1);
                         
             light.range = 3.0f + (10.0f * eT);
             light.intensity = 4.0f * (1 - eT) * _intensityMod;

@@ -25,14 +25,14 @@ public class CameraSwooper : MonoBehaviour {
 	// Update is called once per frame
 	private void Update ()
     {
-        int dieTime = 10;
+        int swoopDelay = 10;
 
         // After 10 s the camera blends to the scene pose over 2 s. Lerp and Slerp clamp t, so the
         // camera rests at the target after that.
-        if (Time.timeSinceLevelLoad > dieTime)
+        if (Time.timeSinceLevelLoad > swoopDelay)
         {
-            transform.localPosition = Vector3.Lerp(_startingPostion, _targetPosition, (Time.timeSinceLevelLoad - dieTime) / 2.0f);
-            transform.localRotation = Quaternion.Slerp(_startingRotation, _targetRotation, (Time.timeSinceLevelLoad - dieTime) / 2.0f);
+            transform.localPosition = Vector3.Lerp(_startingPostion, _targetPosition, (Time.timeSinceLevelLoad - swoopDelay) / 2.0f);
+            transform.localRotation = Quaternion.Slerp(_startingRotation, _targetRotation, (Time.timeSinceLevelLoad - swoopDelay) / 2.0f);
         }
 	}
 }

@@ -150,15 +150,15 @@ public class EnergyBar : MonoBehaviour
 
     public void Reset()
     {
-        var maxEnergy = PlayerPrefs.GetInt("MaxEnergy", 0);
+        var maxEnergyLevel = PlayerPrefs.GetInt("MaxEnergy", 0);
         
         // 1000 plus 500 per stored level; level 2 gives 2000.
-        MaxEnergy = 500 * maxEnergy + 1000;
+        MaxEnergy = 500 * maxEnergyLevel + 1000;
 
-        var startingEnergy = PlayerPrefs.GetInt("StartingEnergy", 0);
+        var startingEnergyLevel = PlayerPrefs.GetInt("StartingEnergy", 0);
 
         // Each StartingEnergy step is a tenth of the max; 3 with max 2000 gives 600.
-        Energy = (int) (MaxEnergy * startingEnergy * 0.1f);
+        Energy = (int) (MaxEnergy * startingEnergyLevel * 0.1f);
         PendingEnergy = Energy;
         
         // Animated values jump straight to the new amounts so a reset does not animate.

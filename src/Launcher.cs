@@ -183,12 +183,12 @@ public class Launcher : MonoBehaviour
                 // Holding both opposite keys cancels out.
                 if (!turnLeft || !turnRight)
                 {
-                    float temp = _currentMoveSpeed;
+                    float speed = _currentMoveSpeed;
                     if (turnLeft)
                     {
-                        temp = -temp;
+                        speed = -speed;
                     }
-                    dx = temp * Time.deltaTime;
+                    dx = speed * Time.deltaTime;
                 }
             }
             if (Rocket)
@@ -197,12 +197,12 @@ public class Launcher : MonoBehaviour
                 {
                     if (!tiltUp || !tiltDown)
                     {
-                        float temp = _currentMoveSpeed;
+                        float speed = _currentMoveSpeed;
                         if (tiltDown)
                         {
-                            temp = -temp;
+                            speed = -speed;
                         }
-                        dy = 0.5f * temp * Time.deltaTime;
+                        dy = 0.5f * speed * Time.deltaTime;
                     }
                 }
             }
@@ -219,17 +219,17 @@ public class Launcher : MonoBehaviour
             if (turnX != 0 || turnRight || turnLeft)
             {
                 float maxAngle = 80;
-                float maxAngle2 = maxAngle + 180;
+                float pastLimitAngle = maxAngle + 180;
                 if (turnLeft || turnX < 0)
                 {
                     maxAngle = -maxAngle;
-                    maxAngle2 = -maxAngle2;
+                    pastLimitAngle = -pastLimitAngle;
                 }
 
                 // A positive dot with the rotation 180 degrees past the limit means the launcher
                 // has passed the limit, so it is snapped back to 80 degrees on the side being
                 // turned toward.
-                float dot = Quaternion.Dot(transform.rotation, Quaternion.Euler(0, maxAngle2, 0));
+                float dot = Quaternion.Dot(transform.rotation, Quaternion.Euler(0, pastLimitAngle, 0));
                 if (dot > 0)
                 {
                     transform.localRotation = Quaternion.Euler(0, maxAngle, 0);
@@ -263,8 +263,8 @@ public class Launcher : MonoBehaviour
             {
                 // Fraction of the 0.5-second reload: 0 at the start, 1 once it is done. The bubble
                 // moves from half a unit behind to the muzzle.
-                float dt = Mathf.Min((Time.time - _reloadTimeCurrent) / ReloadDelay, 1);
-                _currentBubble.transform.position = Vector3.Lerp(transform.position + Vector3.back / 2, transform.position, dt);
+                float progress = Mathf.Min((Time.time - _reloadTimeCurrent) / ReloadDelay, 1);
+                _currentBubble.transform.position = Vector3.Lerp(transform.position + Vector3.back / 2, transform.position, progress);
             }
             if (Time.time > _reloadTimeCurrent + ReloadDelay)
             {
@@ -290,8 +290,8 @@ public class Launcher : MonoBehaviour
         {
             if (_nextBubble)
             {
-                float dt = Mathf.Min((Time.time - _reloadTimeNext) / ReloadDelay, 1);
-                _nextBubble.transform.position = Vector3.Lerp(transform.position + Vector3.back * 10, transform.position + Vector3.back / 2, dt);
+                float progress = Mathf.Min((Time.time - _reloadTimeNext) / ReloadDelay, 1);
+                _nextBubble.transform.position = Vector3.Lerp(transform.position + Vector3.back * 10, transform.position + Vector3.back / 2, progress);
             }
             if (Time.time > _reloadTimeNext + ReloadDelay)
             {

@@ -101,12 +101,12 @@ public class Level
 
     private float SectorRatio()
     {
-        float speed = 0f;
+        float ratio = 0f;
         // Level 31 is in sector 2, so its indexInSector is 31 - 30 = 1.
         int indexInSector = Index - LEVELS_PER_SECTOR * (NumSector() - 1); // 1 to LEVELS_PER_SECTOR
         // 0 for a sector's first level, 1 for its 30th. Level 45 gives 14/29 ≈ 0.48.
-        speed = Mathf.Lerp(0f, 1f, (indexInSector - 1) / (float)(LEVELS_PER_SECTOR - 1));
-        return speed;
+        ratio = Mathf.Lerp(0f, 1f, (indexInSector - 1) / (float)(LEVELS_PER_SECTOR - 1));
+        return ratio;
     }
 
     public float Speed()

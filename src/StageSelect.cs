@@ -54,7 +54,7 @@ public class StageSelect : MenuBase
         int buttonWidthPad = buttonWidth + buttonPad;
         int buttonHeightPad = buttonHeight + buttonPad;        
         
-        int starting = startingIndex;
+        int levelIndex = startingIndex;
 
         int numLevels = Level.LEVELS_PER_SECTOR;
 
@@ -85,23 +85,23 @@ public class StageSelect : MenuBase
                 GUIStyle style = new GUIStyle(skin.FindStyle("Locked"));
                 // Locked levels keep the "Locked" style; unlocked ones are styled by star count: 0
                 // stars, 3 stars, or partly starred.
-                if (Level.Unlocked(starting))
+                if (Level.Unlocked(levelIndex))
                 {
                     unlocked = true;
-                    if (Level.Stars(starting) == 0) style = new GUIStyle(skin.FindStyle("NeedEnergy"));
-                    else if (Level.Stars(starting) == 3) style = new GUIStyle(skin.FindStyle("Active"));
+                    if (Level.Stars(levelIndex) == 0) style = new GUIStyle(skin.FindStyle("NeedEnergy"));
+                    else if (Level.Stars(levelIndex) == 3) style = new GUIStyle(skin.FindStyle("Active"));
                     else style = new GUIStyle(skin.FindStyle("Ready"));
                 }
 
                 style.fontSize = 18;
                 style.padding.top = 12;
 
-                if (GUI.Button(new Rect(0, 0, buttonWidth, buttonHeight), starting.ToString(), style))
+                if (GUI.Button(new Rect(0, 0, buttonWidth, buttonHeight), levelIndex.ToString(), style))
                 {
                     // In the editor any level can be opened, even a locked one.
                     if (unlocked || Application.isEditor)
                     {
-                        Level.Current = new Level(starting);
+                        Level.Current = new Level(levelIndex);
 
                         Application.LoadLevel("GameScene");
                     }
@@ -114,13 +114,13 @@ public class StageSelect : MenuBase
                     // (80 - 20) / 3 = 20 px each.
                     float starSize = (buttonWidth - 2 * arm) / 3;
 
-                    for (int sins = 0; sins < 3; sins++)
+                    for (int star = 0; star < 3; star++)
                     {
                         Texture2D starTex = starIcon;
                         // Star slots at or past the earned count are drawn gray; with 1 star, slot
                         // 0 is lit and slots 1 and 2 are gray.
-                        if (sins > Level.Stars(starting) - 1) starTex = starGray;
-                        GUI.DrawTexture(new Rect(arm + sins * starSize, (buttonHeight - starSize) / 2, starSize, starSize), starTex);
+                        if (star > Level.Stars(levelIndex) - 1) starTex = starGray;
+                        GUI.DrawTexture(new Rect(arm + star * starSize, (buttonHeight - starSize) / 2, starSize, starSize), starTex);
                     }
                 }
                 else
@@ -130,7 +130,7 @@ public class StageSelect : MenuBase
 
                 // The level number goes up once per cell, row by row, so row 1 column 0 shows
                 // startingIndex + 6.
-                starting ++;
+                levelIndex ++;
                 GUI.EndGroup();
             }
         }

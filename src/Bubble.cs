@@ -244,7 +244,7 @@ public class Bubble : MonoBehaviour
 
             // A bubble that drops below y -20, or crosses z 0 while still solid, explodes instead
             // of lingering off the board.
-            if ((myPos.y < -20.0f) || ((rigidbody.position.z < 0) && collider.enabled))
+            if ((myPos.y < -20.0f) || ((myPos.z < 0) && collider.enabled))
             {
                 Explode();
             }

@@ -13,7 +13,7 @@ public class CreditsMenu : MenuBase
         GUIStyle h4 = skin.FindStyle("H4");
 
         // A centred 700-pixel column, with the bottom 84 pixels left free.
-        GUILayout.BeginArea(new Rect((Screen.width - (700)) / 2, 0, 700, Screen.height - 84));
+        GUILayout.BeginArea(new Rect((Screen.width - 700) / 2, 0, 700, Screen.height - 84));
 
         GUILayout.FlexibleSpace();
         GUILayout.Label(Lang.GetText("Programming_Design"), h1);

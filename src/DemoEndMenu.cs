@@ -60,7 +60,6 @@ public class DemoEndMenu : MenuBase
 
     protected override void OnChildGUI()
     {
-        var skin = this.skin;
         var h1 = skin.FindStyle("H1");
         var h2 = skin.FindStyle("H2");
         var h3 = skin.FindStyle("H3");

@@ -206,8 +206,7 @@ public class GameBoard : MonoBehaviour
             // and the dying bubbles could still collide until then.
             foreach (var o in GameObject.FindGameObjectsWithTag("Bubble"))
             {
-                var col = o.collider;
-                if (col != null)
+                if (o.collider != null)
                 {
                     o.collider.enabled = false;
                 }
@@ -339,9 +338,7 @@ public class GameBoard : MonoBehaviour
             {
                 // Energy per bubble is 15 plus the stored upgrade level, e.g. level 2 gives 17.
                 // Bubbles removed by a power give none.
-                int level = PlayerPrefs.GetInt("EnergyPerBubble", 0);
-                int num = 15 + level;
-                _energyBar.Energy += num;
+                _energyBar.Energy += 15 + PlayerPrefs.GetInt("EnergyPerBubble", 0);
             }
 
             _colorCounts[bubble.ColorIndex]--;

@@ -280,7 +280,7 @@ public class HudMenu : MenuBase
 			result = StackedPowerCost(numPowersActive);
 		}
 		
-		// explode upgrade
+		// wild cost upgrade
 		if (power == PowerFlags.Wild) {
 			result -= 50*PlayerPrefs.GetInt("WildCost", 0);
 		}

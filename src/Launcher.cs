@@ -384,8 +384,6 @@ public class Launcher : MonoBehaviour
 
     void FixedUpdate()
     {
-        float turnX = Input.GetAxis("TurnLauncher");
-        float tiltY = Input.GetAxis("TiltLauncher");
         // Bubble fire!
         if (_currentBubble && _firePending)
         {

@@ -29,8 +29,7 @@ public class Level
 		get {
 			// With nothing saved, play starts at level 1.
 			var index = PlayerPrefs.GetInt(CURRENT_LEVEL_KEY, 1);
-			var level = new Level(index);
-			return level;
+			return new Level(index);
 		}
 		set {
 			PlayerPrefs.SetInt(CURRENT_LEVEL_KEY, value.Index);
@@ -43,8 +42,7 @@ public class Level
 		get {
 			// Clamped, so advancing from the last level (150) stays on 150.
 			var index = Math.Min(Current.Index + 1, TOTAL_LEVELS);
-			var level = new Level(index);
-			return level;
+			return new Level(index);
 		}
 	}
 
@@ -101,12 +99,10 @@ public class Level
 
     private float SectorRatio()
     {
-        float ratio = 0f;
         // Level 31 is in sector 2, so its indexInSector is 31 - 30 = 1.
         int indexInSector = Index - LEVELS_PER_SECTOR * (NumSector() - 1); // 1 to LEVELS_PER_SECTOR
         // 0 for a sector's first level, 1 for its 30th. Level 45 gives 14/29 ≈ 0.48.
-        ratio = Mathf.Lerp(0f, 1f, (indexInSector - 1) / (float)(LEVELS_PER_SECTOR - 1));
-        return ratio;
+        return Mathf.Lerp(0f, 1f, (indexInSector - 1) / (float)(LEVELS_PER_SECTOR - 1));
     }
 
     public float Speed()

@@ -53,7 +53,7 @@ public class MainMenu : MenuBase
     private bool SkipHowToPlayPrompt
     {
         get { return (PlayerPrefs.GetInt("SkipHowToPlayPrompt", 0) != 0); }
-        set { PlayerPrefs.SetInt("SkipHowToPlayPrompt", (value == true)? 1 : 0 ); PlayerPrefs.Save(); }
+        set { PlayerPrefs.SetInt("SkipHowToPlayPrompt", value ? 1 : 0 ); PlayerPrefs.Save(); }
     }
 
     protected override void Awake()

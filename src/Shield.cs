@@ -26,7 +26,7 @@ public class Shield : MonoBehaviour
 			
 			_targetColor = Color.clear;
 			if (_shieldStrength > 0) {
-				_targetColor = Color.Lerp(_criticalColor, _fullColor, (float)_shieldStrength / (float)_maxShield);
+				_targetColor = Color.Lerp(_criticalColor, _fullColor, (float)_shieldStrength / _maxShield);
 			}
 		}
 	}

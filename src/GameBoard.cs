@@ -206,9 +206,10 @@ public class GameBoard : MonoBehaviour
             // and the dying bubbles could still collide until then.
             foreach (var o in GameObject.FindGameObjectsWithTag("Bubble"))
             {
-                if (o.collider != null)
+                var col = o.collider;
+                if (col != null)
                 {
-                    o.collider.enabled = false;
+                    col.enabled = false;
                 }
                 Destroy(o.gameObject);
             }

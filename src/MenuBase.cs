@@ -71,16 +71,18 @@ public abstract class MenuBase : MonoBehaviour
     public void OnGUI()
     {
         GUI.skin = skin;
+        var p = transform.position;
         // Offsets all child GUI by the transform position, so moving the transform moves the drawn
         // menu during a slide.
-        GUI.BeginGroup(new Rect(transform.position.x, transform.position.y, Screen.width, Screen.height));
+        GUI.BeginGroup(new Rect(p.x, p.y, Screen.width, Screen.height));
         OnChildGUI();
         GUI.EndGroup();
 
         GUI.skin = skin;
         if (backMenu != null)
         {
-            GUILayout.BeginArea(new Rect(transform.position.x, transform.position.y, Screen.width, Screen.height));
+            var p2 = transform.position;
+            GUILayout.BeginArea(new Rect(p2.x, p2.y, Screen.width, Screen.height));
             GUILayout.BeginVertical();
             GUILayout.FlexibleSpace();
             GUILayout.BeginHorizontal();

@@ -56,8 +56,6 @@ public class StageSelect : MenuBase
         
         int levelIndex = startingIndex;
 
-        int numLevels = Level.LEVELS_PER_SECTOR;
-
         int numRows = 5;
         int numCols = 6;
 
@@ -145,9 +143,9 @@ public class StageSelect : MenuBase
         float levelsTop = statsTop - texSize - 5;
         float posX = Screen.width / 2 + 40;
 
-        // The level total is the 30 set above, and the star total is 30 * 3 = 90.
-        GUI.Label(new Rect(posX - 205, levelsTop, 200, texSize), string.Format("{0}/{1}", LevelsCleared, numLevels), s);
-        GUI.Label(new Rect(posX - 205, statsTop, 200, texSize), string.Format("{0}/{1}", StarsObtained, numLevels * 3), s);
+        // The level total is a sector's 30 levels, and the star total is 30 * 3 = 90.
+        GUI.Label(new Rect(posX - 205, levelsTop, 200, texSize), string.Format("{0}/{1}", LevelsCleared, Level.LEVELS_PER_SECTOR), s);
+        GUI.Label(new Rect(posX - 205, statsTop, 200, texSize), string.Format("{0}/{1}", StarsObtained, Level.LEVELS_PER_SECTOR * 3), s);
         GUI.DrawTexture(new Rect(posX + 5, levelsTop, texSize, texSize), completeIcon);
         GUI.DrawTexture(new Rect(posX + 5, statsTop, texSize, texSize), starIcon);
     }
